@@ -1,0 +1,9 @@
+namespace kavman.Managers;
+
+/// <summary>
+/// Builds the named package without publishing or committing.
+/// </summary>
+public interface IBuildManager
+{
+    void BuildPackage(string packageName);
+}
