@@ -14,7 +14,7 @@ public interface IUpdateManager
     void UpdatePackage(string package);
 }
 
-public class UpdateManager : IUpdateManager
+public class UpdateManager : IUpdateManager, ICheckManager
 {
     private readonly Serilog.Core.Logger logger;
     private readonly IFolderService folderService;
@@ -73,8 +73,7 @@ public class UpdateManager : IUpdateManager
         {
             // Packages absent from the AUR batch get "N/A", which never equals a real version and
             // so triggers an update attempt unless a release version exists.
-            var aurVersion = versions.TryGetValue(item.Name, out var v) ? v : "N/A";
-            var (latestVersion, oldVersion, isUpToDate) = Evaluate(item, aurVersion);
+            var (latestVersion, oldVersion, isUpToDate) = Evaluate(item, AurVersion(versions, item));
 
             if (isUpToDate)
             {
@@ -91,6 +90,23 @@ public class UpdateManager : IUpdateManager
         // Installed software is upgraded only after every package has been processed and
         // committed.
         pacmanService.UpdateSoftware();
+    }
+
+    public void CheckPackages()
+    {
+        var items = folderService.GetRepository();
+        var versions = aurService.GetVersions(items);
+        foreach (var item in items.OrderBy(p => p.Name))
+        {
+            var (latestVersion, _, isUpToDate) = Evaluate(item, AurVersion(versions, item));
+            Console.WriteLine(item.Name + (isUpToDate ? " " + latestVersion + " is up-to-date" : " can be updated to " + latestVersion));
+        }
+    }
+
+    // The AUR batch is keyed by AUR name.
+    private string AurVersion(IDictionary<string, string> versions, Package package)
+    {
+        return versions.TryGetValue(settings.AurNameOverrides.GetValueOrDefault(package.Name, package.Name), out var v) ? v : "N/A";
     }
 
     // Returns (latestVersion, oldVersion, isUpToDate).
@@ -175,6 +191,9 @@ public class UpdateManager : IUpdateManager
 
         // publish
         this.buildService.PublishPackage(package);
+
+        // keep the new build files in the local repository
+        this.folderService.CopyScripts(package.Name);
 
         // recreate the work folder
         this.folderService.CreateEmptyWorkspace();

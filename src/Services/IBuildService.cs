@@ -7,19 +7,25 @@ using kavman.Models;
 /// </summary>
 public interface IBuildService
 {
+    /// <summary>
+    /// Builds WORK_FOLDER/name/files as builduser:
+    /// $sudo -u builduser makepkg --clean
+    /// </summary>
+    /// <returns>success</returns>
     bool BuildPackage(Package package);
     /// <summary>
-    /// $sudo -u builduser makepkg --clean
+    /// Adds the packages built in the work folder to PUBLISH_FOLDER/galtadex.db.tar.zst:
+    /// $sudo repo-add --remove --sign
     /// </summary>
     /// <returns>success</returns>
     bool BuildRepository();
     /// <summary>
-    /// $sudo cp *.zst /var/www/html/pacrepo/
-    /// $sudo cp *.sig /var/www/html/pacrepo/
+    /// $sudo cp *.pkg.tar.zst *.sig PUBLISH_FOLDER
     /// </summary>
     bool PublishPackage(Package package);
     /// <summary>
-    /// $sudo repo-add /var/www/html/pacrepo/pacrepo.db.tar.zst /var/www/html/pacrepo/*.zst --sign
+    /// A new database of the published packages still in the local repository:
+    /// $sudo repo-add --sign
     /// </summary>
     bool PublishRepository();
 }

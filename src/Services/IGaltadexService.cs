@@ -6,7 +6,7 @@ namespace kavman.Services;
 /// </summary>
 public interface IGaltadexService
 {
-    string GetLatestRelease(string package);
+    string? GetLatestRelease(string package);
 
     bool GetPackageBuild(string package, string tag, string destinationFolder);
 }
