@@ -164,6 +164,7 @@ public class ProgramTests
         }
         sandbox.Push();
         sandbox.Run("update");
+        Sandbox.Galtadex();
         return sandbox;
     }
 }

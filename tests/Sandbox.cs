@@ -100,9 +100,10 @@ public class Sandbox
         return output.ToString();
     }
 
+    // -Syy: a database written in the same second as pacman's copy looks up to date to -Sy
     public static string Galtadex()
     {
-        ProcessRunner.Run("pacman", ["-Sy"]);
+        ProcessRunner.Run("pacman", ["-Syy"]);
         return ProcessRunner.Run("pacman", ["-Sl", "galtadex"], readOutput: true).Output;
     }
 
