@@ -49,8 +49,8 @@ public class UpdateManager : IUpdateManager, ICheckManager
         }
         // The third tuple element is true when already up to date, so a true value means no
         // rebuild.
-        var (latestVersion, oldVersion, updated) = Evaluate(item, aurService.GetVersion(item));
-        if (updated)
+        var (latestVersion, oldVersion, isUpToDate) = Evaluate(item, aurService.GetVersion(item));
+        if (isUpToDate)
         {
             Console.WriteLine(item.Name + " " + latestVersion + " is up-to-date");
             return;
