@@ -63,7 +63,7 @@ public class ListManager:IListManager
             // Name is left-aligned in 30 columns; longer names push the tab and version right.
             Console.WriteLine($"{package.Name,-30}\t{package.Version}-{package.Release}");
         }
-        Console.WriteLine($"{list.Count()} packages found.");
+        Console.WriteLine($"{list.Count} packages found.");
     }
 
     private void ListInstalled()
